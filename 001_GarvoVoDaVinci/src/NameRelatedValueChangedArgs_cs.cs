@@ -13,6 +13,8 @@ namespace GarvoVo.DaVinci
 		/// <param name="name">String value to set the value of the Name member</param>
 		/// <param name="newValue">String value to set the value of the NewValue member</param>
 		/// <param name="originalValue">String value to set the value of the OriginalValue member</param>
+		public NameRelatedValueChangedArgs() : this("", "", "") { }
+
 		public NameRelatedValueChangedArgs(string name, string newValue, string originalValue) : base()
 		{
 			// Arguments are stored exactly as given, with no null check and no comparison, so a

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using GarvoVo.Utility;
-using PS = GarvoVo.Utility.PathTools;
 
 namespace GarvoVo.DaVinci
 {

@@ -1,5 +1,4 @@
 using GarvoVo.Utility;
-using PS = GarvoVo.Utility.PathTools;
 
 namespace GarvoVo.DaVinci
 {

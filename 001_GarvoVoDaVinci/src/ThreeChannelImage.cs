@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using PS = GarvoVo.Utility.PathTools;
 
 namespace GarvoVo.DaVinci
 {
