@@ -162,6 +162,13 @@ namespace GarvoVo.DaVinci
 			}
 		}
 
+		public string BaseOutputDirectory
+		{
+			get {
+				return(this._BaseOutputDirectory);
+			}
+		}
+
 		public TransformationProfileCollection TransformationProfiles
 		{
 			get {
