@@ -193,7 +193,7 @@ namespace GarvoVo.DaVinci
 				this._MetaTracker.TotalElementCount = controller.BaseDirectories.Length;
 
 				// Attach local handlers to the request level events
-				if(outputLevel > OutputLevel.Warnings)
+				if(outputLevel > OutputLevel.Verbose)
 				{
 					// the most verbose + debug
 					controller.EngineControllerDebugMessage += new TMSBEngineController.EngineControllerDebugMessageHandler(OnEngineControllerDebugMessageGenerated);
@@ -204,7 +204,7 @@ namespace GarvoVo.DaVinci
 					controller.ObtainedProcessingThreadHandler += new TMSBEngine.ObtainedProcessingThreadHandler(OnGeneralThreadManagementEvent);
 				}
 
-				if(outputLevel > OutputLevel.Natural)
+				if(outputLevel > OutputLevel.Standard)
 				{
 					// Verbose, but not debugging
 					controller.EngineControllerInformationalMessage += new TMSBEngineController.EngineControllerInformationalMessageHandler(OnGeneralThreadManagementEvent);
@@ -212,7 +212,7 @@ namespace GarvoVo.DaVinci
 					controller.ScriptExecutionInformationalMessageHandler += new TMSBEngine.ScriptExecutionInformationalMessageHandler(OnScriptInformationalMessageGenerated);
 				}
 			
-				if(outputLevel > OutputLevel.Terse)
+				if(outputLevel > OutputLevel.Minimal)
 				{
 					// Natural, but not Verbose
 					controller.CubeScriptGeneratedHandler += new TMSBEngine.CubeScriptGeneratedHandler(OnCubeScriptGenerated);
@@ -220,7 +220,7 @@ namespace GarvoVo.DaVinci
 					controller.EngineImageFinishedHandler += new TMSBEngine.ImageFinishedHandler(OnImageFinished);
 				}
 
-				if(outputLevel > OutputLevel.Silent)
+				if(outputLevel > OutputLevel.None)
 				{
 					// Terse, but not Natural
 					controller.DirectoryProcessingStartedHandler += new TMSBEngine.DirectoryProcessingStartedHandler(OnDirectoryProcessingStarted);
@@ -367,7 +367,7 @@ namespace GarvoVo.DaVinci
 			if(_Disposed == false)
 			{
 				// Detach local handlers from the request level events
-				if(_OutputLevel > OutputLevel.Warnings)
+				if(_OutputLevel > OutputLevel.Verbose)
 				{
 					// the most verbose + debug
 					_Controller.EngineControllerDebugMessage -= new TMSBEngineController.EngineControllerDebugMessageHandler(OnEngineControllerDebugMessageGenerated);
@@ -378,7 +378,7 @@ namespace GarvoVo.DaVinci
 					_Controller.ObtainedProcessingThreadHandler -= new TMSBEngine.ObtainedProcessingThreadHandler(OnGeneralThreadManagementEvent);
 				}
 
-				if(_OutputLevel > OutputLevel.Natural)
+				if(_OutputLevel > OutputLevel.Standard)
 				{
 					// Verbose, but not debugging
 					_Controller.EngineControllerInformationalMessage -= new TMSBEngineController.EngineControllerInformationalMessageHandler(OnGeneralThreadManagementEvent);
@@ -386,7 +386,7 @@ namespace GarvoVo.DaVinci
 					_Controller.ScriptExecutionInformationalMessageHandler -= new TMSBEngine.ScriptExecutionInformationalMessageHandler(OnScriptInformationalMessageGenerated);
 				}
 			
-				if(_OutputLevel > OutputLevel.Terse)
+				if(_OutputLevel > OutputLevel.Minimal)
 				{
 					// Natural, but not Verbose
 					_Controller.CubeScriptGeneratedHandler -= new TMSBEngine.CubeScriptGeneratedHandler(OnCubeScriptGenerated);
@@ -394,7 +394,7 @@ namespace GarvoVo.DaVinci
 					_Controller.EngineImageFinishedHandler -= new TMSBEngine.ImageFinishedHandler(OnImageFinished);
 				}
 
-				if(_OutputLevel > OutputLevel.Silent)
+				if(_OutputLevel > OutputLevel.None)
 				{
 					// Terse, but not Natural
 					_Controller.DirectoryProcessingStartedHandler -= new TMSBEngine.DirectoryProcessingStartedHandler(OnDirectoryProcessingStarted);
@@ -1112,7 +1112,7 @@ namespace GarvoVo.DaVinci
 					"\tElapsed Time For This Image: " + TimeTracker.GetLongFormattedTimeSpanString(a.ElapsedTime));
 				
 				TimeRemainingInformation tri = this._Controller.Engines[a.EngineNumber].Engine.Tracker.GetTimeRemainingInformation();
-				if(this._OutputLevel > OutputLevel.Natural)
+				if(this._OutputLevel > OutputLevel.Standard)
 				{
 					// Average and median are skipped until the engine tracker holds at least one
 					// value. Without that guard there would be nothing to average.
@@ -1226,7 +1226,7 @@ namespace GarvoVo.DaVinci
                 return;
             }
 
-            if (this._Controller.EngineControllerConfiguration.OutputLevel > OutputLevel.Natural)
+            if (this._Controller.EngineControllerConfiguration.OutputLevel > OutputLevel.Standard)
             {
                 if (memoryUseTracker.Values.Length > 0)
                 {

@@ -303,11 +303,9 @@ namespace GarvoVo.Utility {
 				
 				retval.AverageTimePerElementLongString = GetLongFormattedTimeSpanString(retval.AverageTimePerElement);
 				retval.MedianTimePerElementLongString = GetLongFormattedTimeSpanString(retval.MedianTimePerElement);
-				retval.MedianTimePerElementLongString = GetLongFormattedTimeSpanString(retval.MaxTimePerElement);
 				
 				retval.AverageTimePerElementShortString = GetShortFormattedTimeSpanString(retval.AverageTimePerElement);
 				retval.MedianTimePerElementShortString = GetShortFormattedTimeSpanString(retval.MedianTimePerElement);
-				retval.MedianTimePerElementShortString = GetShortFormattedTimeSpanString(retval.MaxTimePerElement);
 
 				try
 				{
