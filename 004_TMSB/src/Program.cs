@@ -241,11 +241,11 @@ namespace TMSB
                     case "-gn":
                         // Both generation modes also turn on script execution, whatever order "-x"
                         // appears in.
-                        config.GenerateScripts = GarvoVo.DaVinci.ScriptGenerationMode.Normal;
+                        config.GenerateScripts = GarvoVo.DaVinci.ScriptGenerationMode.Never;
                         config.ExecuteScripts = true;
                         break;
                     case "-gi":
-                        config.GenerateScripts = GarvoVo.DaVinci.ScriptGenerationMode.ImageProcessingWithoutScriptExecution;
+                        config.GenerateScripts = GarvoVo.DaVinci.ScriptGenerationMode.IfNotAlreadyPresent;
                         config.ExecuteScripts = true;
                         break;
                     case "-kt":
@@ -255,13 +255,13 @@ namespace TMSB
                         config.WriteScriptCodeWhenNoImagesWillBeGenerated = true;
                         break;
                     case "-al":
-                        config.LogFileMode = GarvoVo.DaVinci.LogMode.Allowed;
+                        config.LogFileMode = GarvoVo.DaVinci.LogMode.Append;
                         break;
                     case "-nco":
                         config.WriteOutputToConsole = false;
                         break;
                     case "-dec":
-                        config.MemoryUnits = GarvoVo.DaVinci.MemoryRepresentation.Decimal;
+                        config.MemoryUnits = GarvoVo.DaVinci.MemoryRepresentation.PowerOfTen;
                         break;
                     case "-npd":
                         config.CollectPerformanceData = false;
@@ -270,7 +270,7 @@ namespace TMSB
                         config.ExecutionPlatformMode = GarvoVo.DaVinci.ExecutionPlatformMode.ForceWindows;
                         break;
                     case "-fou":
-                        config.ExecutionPlatformMode = GarvoVo.DaVinci.ExecutionPlatformMode.ForceUnix;
+                        config.ExecutionPlatformMode = GarvoVo.DaVinci.ExecutionPlatformMode.ForceUnixLike;
                         break;
                     default:
                         inputDirs.Add(arg);
