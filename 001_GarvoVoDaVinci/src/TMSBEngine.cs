@@ -522,20 +522,28 @@ namespace GarvoVo.DaVinci
 		/// </summary>
 		public void UpdateEngineCoreStatus()
 		{
-			double memory = 0;
-			double processorTime = 0;
+			double memory, processorPercent;
+			UpdateEngineCoreStatus(out memory, out processorPercent);
+		}
+
+		public void UpdateEngineCoreStatus(out double memory, out double processorPercent)
+		{
+			memory = 0;
+			processorPercent = 0;
+			GarvoVo.Utility.ExecutionPlatform platform = TMSBEngineControllerConfiguration.BLUExecutionPlatformFromBLDVExecutionPlatform(Configuration.ExecutionPlatform);
 			lock (_ActiveEngineCores)
 			{
 				foreach (TMSBEngineCore core in _ActiveEngineCores)
 				{
-					core.SamplePerformance();
-					memory += Math.Max(0, core.MemoryUseTracker.CurrentValue);
-					processorTime += Math.Max(0, core.ProcessorTimeTracker.CurrentValue);
+					double coreMemory, coreProcessorPercent;
+					core.SamplePerformance(platform, out coreMemory, out coreProcessorPercent);
+					memory += coreMemory;
+					processorPercent += coreProcessorPercent;
 				}
 				if (_ActiveEngineCores.Count > 0)
 				{
 					_MemoryUseTracker.AddValue(memory);
-					_ProcessorTimeTracker.AddValue(processorTime);
+					_ProcessorTimeTracker.AddValue(processorPercent);
 				}
 			}
 		}
@@ -606,6 +614,7 @@ namespace GarvoVo.DaVinci
 
 		protected void OnScriptExecutionAborted(string reason)
 		{
+			_Tracker.Stop();
 			ScriptExecutionAbortedHandler handler = ScriptExecutionAborted;
 			if (handler != null) handler(this, new ScriptExecutionEventArgs(_EngineNumber, -1, _BaseDirectory, reason));
 		}

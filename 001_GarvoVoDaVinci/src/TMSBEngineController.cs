@@ -354,13 +354,11 @@ namespace GarvoVo.DaVinci
 			int activeEngineCores = 0;
 			ForEachEngine(delegate(TMSBEngine engine)
 			{
-				engine.UpdateEngineCoreStatus();
-				if (engine.ActiveEngineCoreCount > 0)
-				{
-					activeEngineCores += engine.ActiveEngineCoreCount;
-					memory += Math.Max(0, engine.MemoryUseTracker.CurrentValue);
-					processorTime += Math.Max(0, engine.ProcessorTimeTracker.CurrentValue);
-				}
+				double engineMemory, engineProcessorTime;
+				engine.UpdateEngineCoreStatus(out engineMemory, out engineProcessorTime);
+				activeEngineCores += engine.ActiveEngineCoreCount;
+				memory += engineMemory;
+				processorTime += engineProcessorTime;
 			});
 			if (activeEngineCores > 0)
 			{

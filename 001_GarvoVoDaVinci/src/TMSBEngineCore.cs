@@ -25,7 +25,7 @@ namespace GarvoVo.DaVinci
 		protected string[] _OutputImages;
 		protected DateTime _StartTime;
 		protected TimeSpan _ElapsedTime;
-		protected TimeSpan _LastProcessorTime;
+		protected long _LastProcessorTicks;
 		protected DateTime _LastSampleTime;
 		protected NumericValueTracker _MemoryUseTracker;
 		protected NumericValueTracker _ProcessorTimeTracker;
@@ -217,10 +217,13 @@ namespace GarvoVo.DaVinci
 		}
 
 		/// <summary>
-		/// Records the memory and the share of processor time that the DaVinci process uses now.
+		/// Records the memory and the share of processor time that the DaVinci process and its
+		/// children use now, read from the process performance counters of the platform.
 		/// </summary>
-		public void SamplePerformance()
+		public void SamplePerformance(GarvoVo.Utility.ExecutionPlatform platform, out double memory, out double processorPercent)
 		{
+			memory = 0;
+			processorPercent = 0;
 			lock (this)
 			{
 				try
@@ -229,21 +232,37 @@ namespace GarvoVo.DaVinci
 					{
 						return;
 					}
-					_Process.Refresh();
+					Process[] processes = ProcessLocator.GetProcesses(_Process.Id, platform);
+					PerformanceCounter[] memoryCounters = PerformanceGatherer.GetPerformanceCounterForProcesses(processes, "Working Set", platform);
+					PerformanceCounter[] processorCounters = PerformanceGatherer.GetPerformanceCounterForProcesses(processes, "% Processor Time", platform);
 					DateTime now = DateTime.Now;
-					TimeSpan processorTime = _Process.TotalProcessorTime;
-					double wallSeconds = (now - _LastSampleTime).TotalSeconds;
-					_MemoryUseTracker.AddValue(_Process.WorkingSet64);
-					if (wallSeconds > 0)
+					long processorTicks = 0;
+					foreach (PerformanceCounter counter in memoryCounters)
 					{
-						_ProcessorTimeTracker.AddValue(100.0 * (processorTime - _LastProcessorTime).TotalSeconds / wallSeconds / Environment.ProcessorCount);
+						memory += counter.RawValue;
 					}
-					_LastProcessorTime = processorTime;
+					foreach (PerformanceCounter counter in processorCounters)
+					{
+						processorTicks += counter.RawValue;
+					}
+					if (memoryCounters.Length > 0)
+					{
+						_MemoryUseTracker.AddValue(memory);
+					}
+					// The processor counter counts 100 ns ticks, so its growth over the time since
+					// the last sample is the share of one processor in use.
+					double wallSeconds = (now - _LastSampleTime).TotalSeconds;
+					if (processorCounters.Length > 0 && _LastProcessorTicks > 0 && wallSeconds > 0)
+					{
+						processorPercent = 100.0 * (processorTicks - _LastProcessorTicks) / 1e7 / wallSeconds / Environment.ProcessorCount;
+						_ProcessorTimeTracker.AddValue(processorPercent);
+					}
+					_LastProcessorTicks = processorTicks;
 					_LastSampleTime = now;
 				}
 				catch (Exception)
 				{
-					// The process may end between the check and the reads.
+					// The process may end while its counters are read.
 				}
 			}
 		}
