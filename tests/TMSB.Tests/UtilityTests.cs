@@ -46,6 +46,7 @@ namespace TMSB.Tests
 
 			Assert.Equal(66, info.EstimatedTimeRemainingAverage.TotalSeconds);
 			Assert.Equal("1 Minute, 6 Seconds", info.EstimatedTimeRemainingLongString);
+			Assert.Equal("10 Seconds", info.MedianTimePerElementLongString);
 		}
 	}
 }
