@@ -38,15 +38,15 @@ namespace TMSB.Tests
 			tracker.TotalElementCount = 10;
 			tracker.CurrentElementNumber = 4;
 			tracker.AddElapsedTime(TimeSpan.FromSeconds(10));
-			tracker.AddElapsedTime(TimeSpan.FromSeconds(10));
+			tracker.AddElapsedTime(TimeSpan.FromSeconds(30));
 			for (int i = 0; i < 200 && tracker.Values.Length < 2; i++)
 				Thread.Sleep(10);
 
 			TimeRemainingInformation info = tracker.GetTimeRemainingInformation();
 
-			Assert.Equal(66, info.EstimatedTimeRemainingAverage.TotalSeconds);
-			Assert.Equal("1 Minute, 6 Seconds", info.EstimatedTimeRemainingLongString);
-			Assert.Equal("10 Seconds", info.MedianTimePerElementLongString);
+			Assert.Equal(132, info.EstimatedTimeRemainingAverage.TotalSeconds);
+			Assert.Equal("Between 2 Minutes, 12 Seconds and 3 Minutes, 18 Seconds", info.EstimatedTimeRemainingLongString);
+			Assert.Equal("20 Seconds", info.MedianTimePerElementLongString);
 		}
 	}
 }
