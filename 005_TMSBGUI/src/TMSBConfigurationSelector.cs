@@ -93,7 +93,7 @@ namespace TMSBGUI
       _DescriptionAppendText = "";
       // Setting the field directly does not fill the list. ConfigFileType must be set or
       // PopulateDropDown called.
-      _ConfigFileType = TMSBConfigurationFileType.Actions;
+      _ConfigFileType = TMSBConfigurationFileType.ExecutionOptions;
     }
 
     public void UpdateControls()

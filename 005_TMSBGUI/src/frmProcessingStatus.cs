@@ -569,6 +569,7 @@ namespace TMSBGUI
             ResetStatusDisplays(_GUIEngineMonitor.Controller.EngineControllerConfiguration.EngineThreadCount);
 
             // start processing.
+            CreateHandle();
             _GUIEngineMonitor.Controller.ExecuteProcessingThreaded();
 
             // initialize performance data tracking data
@@ -1436,7 +1437,7 @@ namespace TMSBGUI
                     "Beginning Processing";
                 // Queue lookups go by path, so DirectoryPath must match the BaseDirectories entry
                 // exactly, or the queue update is silently skipped.
-                UpdateQueueItemStatus(d.DirectoryPath, ProcessableItemStatus.Stage1Processing);
+                UpdateQueueItemStatus(d.DirectoryPath, ProcessableItemStatus.Processing);
             }
         }
 
@@ -1524,11 +1525,11 @@ namespace TMSBGUI
                     if (item.Status == ProcessableItemStatus.Failed
                         || _StatusDisplays[d.EngineNumber].DisplayStatus == EngineStatusDisplay.EngineDisplayStatus.Failed)
                     {
-                        UpdateQueueItemStatus(d.DirectoryPath, ProcessableItemStatus.FailedAtEngineLevel);
+                        UpdateQueueItemStatus(d.DirectoryPath, ProcessableItemStatus.Error);
                     }
                     else
                     {
-                        UpdateQueueItemStatus(d.DirectoryPath, ProcessableItemStatus.Completed);
+                        UpdateQueueItemStatus(d.DirectoryPath, ProcessableItemStatus.Finished);
                     }
                 }
             }
@@ -1826,7 +1827,7 @@ namespace TMSBGUI
                 // would reach a form that is gone.
                 if (_ParentForm != null)
                 {
-                    pqgQueue.SortBy(ProcessableItemQueueGrid.SortColumn.STATUS);
+                    pqgQueue.SortBy(ProcessableItemQueueGrid.SortColumn.Status);
                     // communicate our status back to the GUI parent
                     _ParentForm.UpdateQueueItems(pqgQueue.Items);
                 }
@@ -1936,7 +1937,7 @@ namespace TMSBGUI
                                                               "");
                 pqgQueue.Items.Add(newItem);
             }
-            pqgQueue.SortBy(ProcessableItemQueueGrid.SortColumn.TYPE);
+            pqgQueue.SortBy(ProcessableItemQueueGrid.SortColumn.Position);
         }
 
         /// <summary>
@@ -2027,7 +2028,7 @@ namespace TMSBGUI
                 // more error messages".
                 if (currentItem.FailureCount > 0
                     || currentItem.Status == ProcessableItemStatus.Failed
-                    || currentItem.Status == ProcessableItemStatus.FailedAtEngineLevel)
+                    || currentItem.Status == ProcessableItemStatus.Error)
                 {
                     string failedString = "One or more error messages";
                     if (currentItem.FailureCount == 1)
