@@ -193,7 +193,7 @@ namespace TMSBGUI
             this.Controls.Add(this.tcConfigurations);
             this.Name = "frmMain";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.Text = "The Mirror's Surface Breaks";
+            this.Text = "TMSB";
             this.pnlStart.ResumeLayout(false);
             this.pnlStart.PerformLayout();
             this.ResumeLayout(false);

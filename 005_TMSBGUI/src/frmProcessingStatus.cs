@@ -1515,8 +1515,8 @@ namespace TMSBGUI
                     _StatusDisplays[d.EngineNumber].DisplayStatus = EngineStatusDisplay.EngineDisplayStatus.Idle;
                 }
 
-                // A directory is marked FailedAtEngineLevel if an error event marked it Failed at
-                // any point, or if its display ended in Failed. Otherwise it is marked Completed.
+                // A directory is marked Error if an error event marked it Failed at
+                // any point, or if its display ended in Failed. Otherwise it is marked Finished.
                 // Paths that aren't in the queue are ignored.
                 if (pqgQueue.Items.Contains(d.DirectoryPath))
                 {
@@ -2024,7 +2024,7 @@ namespace TMSBGUI
                 newStatus.Append(imageGeneratedString);
 
                 // A failed item with a failure count of zero still reports an error. For example,
-                // 3 successes and status FailedAtEngineLevel gives "3 images generated, One or
+                // 3 successes and status Error gives "3 images generated, One or
                 // more error messages".
                 if (currentItem.FailureCount > 0
                     || currentItem.Status == ProcessableItemStatus.Failed
