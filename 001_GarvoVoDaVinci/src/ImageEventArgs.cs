@@ -29,11 +29,6 @@ namespace GarvoVo.DaVinci
 			get { return _Quantum.FirstImageNumber; }
 		}
 
-		public int LastImageNumber
-		{
-			get { return _Quantum.LastImageNumber; }
-		}
-
 		public ImageEventArgs(int engineNumber, int globalThreadNumber, ScriptQuantum quantum)
 			: base(engineNumber, globalThreadNumber)
 		{

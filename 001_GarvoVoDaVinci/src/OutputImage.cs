@@ -76,16 +76,6 @@ namespace GarvoVo.DaVinci
 			}
 		}
 
-		public string NameSuffix
-		{
-			get { return _NameSuffix; }
-			set
-			{
-				_NameSuffix = value;
-				GenerateName();
-			}
-		}
-
 		public ImageFormat[] OutputFormats
 		{
 			get { return _OutputFormats; }
@@ -119,11 +109,6 @@ namespace GarvoVo.DaVinci
 		public bool WillBeCreatedByScript
 		{
 			get { return _WillBeCreatedByScript; }
-		}
-
-		public bool WillOverwriteExistingData
-		{
-			get { return _WillOverwriteExistingData; }
 		}
 
 		public string GetName()

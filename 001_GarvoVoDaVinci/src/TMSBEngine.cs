@@ -64,7 +64,6 @@ namespace GarvoVo.DaVinci
 		protected NumericValueTracker _ProcessorTimeTracker;
 		protected ArrayList _ActiveEngineCores;
 		protected Queue _FinishedEngineCores;
-		protected bool _HadErrors;
 
 		public TMSBEngine(TMSBEngineController controller, int engineNumber, string baseDirectory)
 		{
@@ -88,19 +87,9 @@ namespace GarvoVo.DaVinci
 			get { return _Controller.EngineControllerConfiguration; }
 		}
 
-		public int EngineNumber
-		{
-			get { return _EngineNumber; }
-		}
-
 		public string BaseDirectory
 		{
 			get { return _BaseDirectory; }
-		}
-
-		public string ScriptPath
-		{
-			get { return _ScriptPath; }
 		}
 
 		public TMSBEngineState CurrentState
@@ -135,14 +124,6 @@ namespace GarvoVo.DaVinci
 					return _ActiveEngineCores.Count;
 				}
 			}
-		}
-
-		/// <summary>
-		/// True when a quantum reported errors.
-		/// </summary>
-		public bool HadErrors
-		{
-			get { return _HadErrors; }
 		}
 
 		#endregion
@@ -276,7 +257,6 @@ namespace GarvoVo.DaVinci
 			}
 			catch (Exception ex)
 			{
-				_HadErrors = true;
 				OnUnhandledException(new UnhandledExceptionArgs(_EngineNumber, -1, ex));
 			}
 			_Tracker.Stop();
@@ -394,27 +374,20 @@ namespace GarvoVo.DaVinci
 					unfinishedOutputs.AddRange(core.Quantum.OutputImages);
 				}
 			}
+			// Each quantum waits for the running ones and for the pending ones before it.
 			for (int i = 0; i < pending.Count; i++)
 			{
+				ScriptQuantum quantum = (ScriptQuantum)pending[i];
 				bool ready = true;
-				foreach (string requiredImage in ((ScriptQuantum)pending[i]).RequiredImages)
+				foreach (string requiredImage in quantum.RequiredImages)
 				{
-					if (unfinishedOutputs.Contains(requiredImage))
-					{
-						ready = false;
-					}
-					for (int j = 0; j < i && ready; j++)
-					{
-						if (Array.IndexOf(((ScriptQuantum)pending[j]).OutputImages, requiredImage) >= 0)
-						{
-							ready = false;
-						}
-					}
+					ready = ready && !unfinishedOutputs.Contains(requiredImage);
 				}
 				if (ready)
 				{
 					return i;
 				}
+				unfinishedOutputs.AddRange(quantum.OutputImages);
 			}
 			return -1;
 		}
@@ -458,7 +431,6 @@ namespace GarvoVo.DaVinci
 				}
 				else if (core.ErrorMessages.Length > 0)
 				{
-					_HadErrors = true;
 					OnScriptExecutionError(new ScriptExecutionErrorArgs(_EngineNumber, core.GlobalThreadNumber, _BaseDirectory, core.ScriptPath, core.ErrorMessages));
 					halted = halted || Configuration.HaltOnErrors;
 				}

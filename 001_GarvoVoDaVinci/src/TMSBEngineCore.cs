@@ -20,7 +20,6 @@ namespace GarvoVo.DaVinci
 		protected string _ScriptPath;
 		protected Process _Process;
 		protected bool _Stopped;
-		protected bool _Finished;
 		protected string[] _ErrorMessages;
 		protected string[] _OutputImages;
 		protected DateTime _StartTime;
@@ -63,11 +62,6 @@ namespace GarvoVo.DaVinci
 		public bool Stopped
 		{
 			get { return _Stopped; }
-		}
-
-		public bool Finished
-		{
-			get { return _Finished; }
 		}
 
 		public string[] ErrorMessages
@@ -185,7 +179,6 @@ namespace GarvoVo.DaVinci
 					{
 					}
 				}
-				_Finished = true;
 				_ParentEngine.EngineCoreFinished(this);
 			}
 		}
