@@ -528,11 +528,10 @@ namespace GarvoVo.DaVinci.GUI
 
         public void RemoveSelectedItems()
         {
-            DataGridViewSelectedRowCollection selectedRows = dgQueue.SelectedRows;
-            for (int counter = 0; counter < selectedRows.Count; counter++)
+            foreach (string name in GetSelectedValuesArray("Name"))
             {
-                // this causes the Rows.CollectionChanged event to fire, which triggers an update of the upper queue's labels
-                dgQueue.Rows.Remove(selectedRows[counter]);
+                // removing the item from the bound list sends ItemDeleted, which removes its row from the grid
+                ((System.Collections.IList)Items).Remove(Items[name]);
             }
             UpdateLabels();
         }

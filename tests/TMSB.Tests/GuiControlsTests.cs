@@ -104,6 +104,25 @@ namespace TMSB.Tests
 		}
 
 		[Fact]
+		public void QueueGridRemovesSelectedItemsFromTheBoundList()
+		{
+			string[] dirs = NewDirectories(TestFiles.NewDirectory(), "a", "b", "c");
+			using (Form form = new Form())
+			{
+				ProcessableItemQueueGrid grid = NewGrid(form);
+				grid.AddDirectories(dirs, false);
+				DataGridView rows = Rows(grid);
+
+				Select(rows, dirs[1]);
+				grid.RemoveSelectedItems();
+
+				Assert.Equal(new[] { dirs[0], dirs[2] }, NamesByPosition(grid));
+				Assert.Equal(new[] { dirs[0], dirs[2] }, grid.Items.Cast<ProcessableItem>().Select(i => i.Name));
+				Assert.Equal(new[] { dirs[0], dirs[2] }, rows.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Name"].Value));
+			}
+		}
+
+		[Fact]
 		public void ThumbnailShowsTheImageOrFallsBackToTheErrorImage()
 		{
 			string png = Path.Combine(TestFiles.NewDirectory(), "band.png");
