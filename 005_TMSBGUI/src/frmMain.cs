@@ -152,6 +152,7 @@ namespace TMSBGUI
             // 
             this.pqgQueue.Dock = System.Windows.Forms.DockStyle.Fill;
             this.pqgQueue.Name = "pqgQueue";
+            this.pqgQueue.EnableDragAndDrop = true;
             // 
             // pnlStart
             // 
