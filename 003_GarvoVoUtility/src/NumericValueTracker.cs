@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 
 namespace GarvoVo.Utility {
 	/// <summary>
@@ -78,10 +77,7 @@ namespace GarvoVo.Utility {
 		{
 			try
 			{
-				// Each value is stored on its own background thread, so a read right after
-				// AddValue may not see it yet, and values may land out of call order.
-				Thread valueAddThread = new Thread(new ParameterizedThreadStart(AddValueThreadedWrapper));
-				valueAddThread.Start(newValue);
+				AddValueThreadedWrapper(newValue);
 			}
 			catch (Exception)
 			{

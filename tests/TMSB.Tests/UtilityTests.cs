@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using GarvoVo.Utility;
 using Xunit;
 
@@ -39,8 +38,6 @@ namespace TMSB.Tests
 			tracker.CurrentElementNumber = 4;
 			tracker.AddElapsedTime(TimeSpan.FromSeconds(10));
 			tracker.AddElapsedTime(TimeSpan.FromSeconds(30));
-			for (int i = 0; i < 200 && tracker.Values.Length < 2; i++)
-				Thread.Sleep(10);
 
 			TimeRemainingInformation info = tracker.GetTimeRemainingInformation();
 
