@@ -65,9 +65,18 @@ namespace GarvoVo.Utility
 				// in different branches are not de-duplicated.
 				if (!directoryList.Contains(baseDirectory))
 				{
-					// Only add the dir if it has files in it
-					if (System.IO.Directory.GetFiles(baseDirectory).Length > 0)
-						directoryList.Add(baseDirectory);
+					// Only add the dir if it has files in it. A directory that is missing or can't
+					// be read is reported, and the next base directory is scanned.
+					try
+					{
+						if (System.IO.Directory.GetFiles(baseDirectory).Length > 0)
+							directoryList.Add(baseDirectory);
+					}
+					catch (Exception ex)
+					{
+						_Errors.Add("Unable to access the directory '" + baseDirectory + "'. The error message was '" + ex.Message + "'.");
+						continue;
+					}
                     
 					// At the limit, that directory is still listed if it has files, but its
 					// children are not scanned.

@@ -19,15 +19,15 @@ namespace GarvoVo.Utility
 		{
 			int returnValue = 0;
 						
-			// Enum values are cast to int and subtracted, so an enum with a different underlying
+			// Enum values are cast to int and compared, so an enum with a different underlying
 			// type, such as long or byte, makes the cast throw.
 			if (_SortProperty.PropertyType.IsEnum)
 			{
-				returnValue = (int)_SortProperty.GetValue(x) - (int)_SortProperty.GetValue(y);
+				returnValue = ((int)_SortProperty.GetValue(x)).CompareTo((int)_SortProperty.GetValue(y));
 			}
 			else if (_SortProperty.PropertyType == typeof(int))
 			{
-				returnValue = (int)_SortProperty.GetValue(x) - (int)_SortProperty.GetValue(y);
+				returnValue = ((int)_SortProperty.GetValue(x)).CompareTo((int)_SortProperty.GetValue(y));
 			}
 			else if (_SortProperty.PropertyType == typeof(string))
 			{
@@ -51,9 +51,15 @@ namespace GarvoVo.Utility
 			}
 			else
 			{
-				// Any other type is compared by its ToString text, so 10 sorts before 9. GetValue
-				// returning null throws here.
-				returnValue = string.Compare(_SortProperty.GetValue(x).ToString(), _SortProperty.GetValue(y).ToString());
+				// Values that have an order of their own, such as numbers, are compared by it; any
+				// other type by its ToString text. A null value sorts first.
+				object xValue = _SortProperty.GetValue(x),
+					yValue = _SortProperty.GetValue(y);
+
+				if (xValue is IComparable || yValue is IComparable)
+					returnValue = System.Collections.Comparer.Default.Compare(xValue, yValue);
+				else
+					returnValue = string.Compare(Convert.ToString(xValue), Convert.ToString(yValue));
 			}
 			
 			// Descending only flips the sign of the result, so equal items still compare as 0.

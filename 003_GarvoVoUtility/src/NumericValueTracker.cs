@@ -137,8 +137,8 @@ namespace GarvoVo.Utility {
 				}
 			}
 			
-			// Runs outside the shared lock and locks the array instance instead, so the trim and a
-			// concurrent add use different locks.
+			// Takes the shared lock again, so a trim and a concurrent add never both replace the
+			// array.
 			CheckArraySize();
 		}
 		
@@ -159,17 +159,17 @@ namespace GarvoVo.Utility {
 		}
 		
 		/// <summary>
-		/// When the count passes MaxValueCount, the oldest MaxValueCountWindowSize values are
-		/// dropped. With 128 and 64, the 129th value leaves 64 values, taken from indexes 64 to
-		/// 127, so the value just added at index 128 is not copied. The window size must stay below
-		/// MaxValueCount or the new size goes negative.
+		/// When the count passes MaxValueCount, only the newest MaxValueCount minus
+		/// MaxValueCountWindowSize values are kept. With 128 and 64, the 129th value leaves 64
+		/// values, taken from indexes 65 to 128, so the value just added stays. The window size
+		/// must stay below MaxValueCount or the new size goes negative.
 		/// </summary>
 		protected void CheckArraySize()
 		{
 			int newSize;
 			double[] newArray;
 			
-			lock (_Values)
+			lock (UpdateLockObject)
 			{
 				if (_Values.Length > _MaxValueCount)
 				{
@@ -177,7 +177,7 @@ namespace GarvoVo.Utility {
 					
 					newArray = new double[newSize];
 					
-					Array.Copy(_Values, _MaxValueCountWindowSize, newArray, 0, newSize);
+					Array.Copy(_Values, _Values.Length - newSize, newArray, 0, newSize);
 					
 					_Values = newArray;
 				}
@@ -224,9 +224,8 @@ namespace GarvoVo.Utility {
 		}
 		
 		/// <summary>
-		/// The input is copied before sorting so the caller's array keeps its order. Results are
-		/// cast to long, so the median drops any fraction: 1.5 and 2.5 give 2, not 2.0 exactly from
-		/// 2.5.
+		/// The input is copied before sorting so the caller's array keeps its order. An even count
+		/// gives the mean of the two middle values: 1.5 and 2.5 give 2.
 		/// </summary>
 		public double GetMedianValue(double[] values)
 		{
@@ -251,14 +250,14 @@ namespace GarvoVo.Utility {
 				{
 					int midpoint = (sortedArray.Length-1) / 2;
 					
-					retVal = (long)sortedArray[midpoint];
+					retVal = sortedArray[midpoint];
 				}
 				else
 				{
 					int firstMid = (sortedArray.Length / 2) - 1;
 					int secondMid = firstMid+1;
 					
-					retVal = (long)((sortedArray[firstMid] + sortedArray[secondMid]) / 2);
+					retVal = (sortedArray[firstMid] + sortedArray[secondMid]) / 2;
 				}
 
 				return retVal;

@@ -28,10 +28,15 @@ namespace GarvoVo.Utility
 				ArrayList oldProcessArray = processArray;		// Back up the list.
 				try
 				{
-					Process[] childProcesses = GetProcessTree(parentProcessID);
+					Process[] childProcesses = GetProcesses(parentProcessID,
+						System.IO.Path.DirectorySeparatorChar == '\\' ? ExecutionPlatform.Windows : ExecutionPlatform.UnixLike);
 
 					foreach (Process process in childProcesses)
 					{
+						// The parent is listed with its children and is already in the list.
+						if (process.Id == parentProcessID)
+							continue;
+
 						ArrayList backupProcessArray = processArray;	// Back up the list.
 						try
 						{
@@ -75,7 +80,8 @@ namespace GarvoVo.Utility
 		/// <summary>
 		/// Reads the Process counter category and returns the processes whose instance name
 		/// matches. When parentProcessID is not -1, only the parent and the processes whose creator
-		/// is already in the descendant set are returned.
+		/// is already in the descendant set are returned. A process that ends before it is looked
+		/// up is left out.
 		/// </summary>
 		public static Process[] GetProcesses(int parentProcessID, string instanceNameRegex, bool ignoreCase, ExecutionPlatform platform)
 		{
@@ -114,6 +120,7 @@ namespace GarvoVo.Utility
                                 // it.
                                 if (counterName == "creating process id") creatingProcessID = (int)counter.RawValue;
                                 if (counterName == "id process") processID = (int)counter.RawValue;
+                                counter.Dispose();
                             }
                             break;
                         case ExecutionPlatform.UnixLike:
@@ -124,14 +131,19 @@ namespace GarvoVo.Utility
                             try
                             {
                                 int tmpPID = int.Parse(instanceParts[0]);
-                                creatingProcessID = tmpPID;
+                                // The creator is the fourth field of /proc/<pid>/stat, after the
+                                // command name in parentheses.
+                                string stat = System.IO.File.ReadAllText("/proc/" + tmpPID + "/stat");
+                                creatingProcessID = int.Parse(stat.Substring(stat.LastIndexOf(')') + 2).Split(' ')[1]);
                                 processID = tmpPID;
                             }
                             catch (Exception ex)
                             {
-                                // When the leading segment is not a number, both IDs stay at 0.
+                                // When the leading segment is not a number, or the process has
+                                // ended, the instance is skipped.
                                 processID = previousPID;
                                 creatingProcessID = previousCreatingPID;
+                                continue;
                             }
 
                             foreach (PerformanceCounter counter in category.GetCounters(instance))
@@ -142,7 +154,7 @@ namespace GarvoVo.Utility
                     }
 					
                     // -1 means no parent filter, so every matching instance is kept.
-                    if (parentProcessID == -1 || descendantIDs.Contains(creatingProcessID))
+                    if (parentProcessID == -1 || processID == parentProcessID || descendantIDs.Contains(creatingProcessID))
                     {
 						// Duplicate IDs from repeated instances are added only once.
 						if (!processIDs.Contains(processID))
@@ -159,19 +171,34 @@ namespace GarvoVo.Utility
 			}
 
             // Every PID is resolved with GetProcessById. A process that exits after the scan makes
-            // this throw ArgumentException.
+            // this throw ArgumentException, and it is left out.
             int[] pidArray = (int[])processIDs.ToArray((new int()).GetType());
 			if (pidArray.Length == 0)
 				return new Process[0];
 			else if (pidArray.Length == 1)
-				return new Process[1] { Process.GetProcessById(pidArray[0]) };
+			{
+				try
+				{
+					return new Process[1] { Process.GetProcessById(pidArray[0]) };
+				}
+				catch (ArgumentException)
+				{
+					return new Process[0];
+				}
+			}
 			else
 			{
 				ArrayList processArray = new ArrayList();
 				foreach (int pid in pidArray)
 				{
-					Process tmpProcess = Process.GetProcessById(pid);
-					processArray.Add(tmpProcess);
+					try
+					{
+						Process tmpProcess = Process.GetProcessById(pid);
+						processArray.Add(tmpProcess);
+					}
+					catch (ArgumentException)
+					{
+					}
 				}
 				return (Process[])processArray.ToArray(Process.GetCurrentProcess().GetType());
 			}

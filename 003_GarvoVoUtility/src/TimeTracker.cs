@@ -552,8 +552,10 @@ namespace GarvoVo.Utility {
 		
 		protected TimeSpan GetEstimatedRemainingTime(TimeSpan timePerElement, double remainingElements)
 		{
-			// With no total count set, the estimate is the placeholder default rather than zero.
-			if (_TotalElementCount < 1)
+			// With no total count set, or an estimate past the range of a TimeSpan (as the
+			// placeholder time per element gives for many elements), the estimate is the
+			// placeholder default rather than zero.
+			if (_TotalElementCount < 1 || timePerElement.TotalSeconds * remainingElements >= TimeSpan.MaxValue.TotalSeconds)
 				return TimeSpan.FromSeconds(_DefaultValue);
 			else
 				return TimeSpan.FromSeconds((long)(timePerElement.TotalSeconds * remainingElements));
@@ -563,11 +565,11 @@ namespace GarvoVo.Utility {
 		{
 			StringBuilder builder = new StringBuilder();
 			
-			// Every part, including the last, is followed by a colon.
+			// Every part but the last is followed by a colon.
 			builder.Append(string.Format("{0:00}:", span.Days));
 			builder.Append(string.Format("{0:00}:", span.Hours));
 			builder.Append(string.Format("{0:00}:", span.Minutes));
-			builder.Append(string.Format("{0:00}:", span.Seconds));
+			builder.Append(string.Format("{0:00}", span.Seconds));
 
 			return builder.ToString();
 		}
