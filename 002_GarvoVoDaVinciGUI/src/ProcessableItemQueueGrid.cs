@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using System.Windows.Forms;
 using GarvoVo.DaVinci;
 using GarvoVo.Utility;
@@ -90,6 +89,10 @@ namespace GarvoVo.DaVinci.GUI
             get { return _Items; }
             set
             {
+                if (_Items != null)
+                {
+                    _Items.ListChanged -= new ListChangedEventHandler(Items_ListChanged);
+                }
                 _Items = value;
                 BindItems();
                 ForceQueueUpdate();
@@ -239,9 +242,10 @@ namespace GarvoVo.DaVinci.GUI
             // bound by the DataGrid's DataSource property
             dgQueue.Columns.Clear();
 
-            // Each call subscribes these handlers again. The Items setter calls this method, so
-            // every assignment of Items adds another subscription.
+            // The Items setter calls this method and detaches the old list first; the grid's
+            // handler is detached before it is attached, so each handler is subscribed once.
             dgQueue.DataSource = Items;
+            dgQueue.DataBindings.CollectionChanged -= new CollectionChangeEventHandler(DataBindings_CollectionChanged);
             dgQueue.DataBindings.CollectionChanged += new CollectionChangeEventHandler(DataBindings_CollectionChanged);
             Items.ListChanged += new ListChangedEventHandler(Items_ListChanged);
             InitializeQueue();
@@ -836,15 +840,13 @@ namespace GarvoVo.DaVinci.GUI
                 _LastUsedDirectory = dlg.SelectedPath;
                 AddDirectories(new string[] { dlg.SelectedPath }, addRecursively);
             }
+            dlg.Dispose();
         }
 
         public void AddDirectories(string[] directories, bool addRecursively)
         {
-            // WaitStarted handlers run on a new background thread, not on the UI thread. They may
-            // also run after WaitFinished, which is raised on the calling thread in the finally
-            // block.
-            Thread t = new Thread(new ThreadStart(TriggerWaitStarted));
-            t.Start();
+            // WaitStarted and WaitFinished are both raised on the calling thread, in that order.
+            TriggerWaitStarted();
             try
             {
                 if (addRecursively)
@@ -919,6 +921,11 @@ namespace GarvoVo.DaVinci.GUI
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            // the update timer would otherwise keep ticking and refreshing the disposed grid
+            if (disposing && (_UpdateTimer != null))
+            {
+                _UpdateTimer.Dispose();
             }
             // The stored handlers are detached before the base class is disposed. Any exception
             // thrown during disposal is swallowed.

@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using GarvoVo.DaVinci.GUI;
 using Xunit;
@@ -53,8 +55,12 @@ namespace TMSB.Tests
 			using (Form form = new Form())
 			{
 				ProcessableItemQueueGrid grid = NewGrid(form);
+				List<string> waits = new List<string>();
+				grid.WaitStarted += delegate { waits.Add("started on " + Thread.CurrentThread.ManagedThreadId); };
+				grid.WaitFinished += delegate { waits.Add("finished"); };
 
 				grid.AddDirectories(new[] { dirs[0], dirs[1], dirs[0], Path.Combine(root, "missing") }, false);
+				Assert.Equal(new[] { "started on " + Thread.CurrentThread.ManagedThreadId, "finished" }, waits);
 				Assert.Equal(new[] { dirs[0], dirs[1] }, NamesByPosition(grid));
 				Assert.Equal(2, Rows(grid).Rows.Count);
 
