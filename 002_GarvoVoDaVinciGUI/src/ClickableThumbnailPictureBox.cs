@@ -45,10 +45,17 @@ namespace GarvoVo.DaVinci.GUI
 				//sort them
 				if (_ImagePaths != null && _ImagePaths.Length > 1)
 				{
-					// Sorting happens on every set, so indexes passed before or after assignment
-					// refer to the sorted order; PrimaryImageIndex and ThumbnailSourceImageIndex
-					// set earlier may point at a different file afterwards.
-					Array.Sort(_ImagePaths);
+					// A copy is sorted along with each path's given index, so PrimaryImageIndex and
+					// ThumbnailSourceImageIndex set earlier still name the same files afterwards.
+					int[] givenIndexes = new int[_ImagePaths.Length];
+					for (int index = 0; index < givenIndexes.Length; index++)
+					{
+						givenIndexes[index] = index;
+					}
+					_ImagePaths = (string[])value.Clone();
+					Array.Sort(_ImagePaths, givenIndexes);
+					_PrimaryImageIndex = Array.IndexOf(givenIndexes, _PrimaryImageIndex);
+					_ThumbnailSourceImageIndex = Array.IndexOf(givenIndexes, _ThumbnailSourceImageIndex);
 				}
 			}
 		}
@@ -204,16 +211,7 @@ namespace GarvoVo.DaVinci.GUI
 			ImagePaths = null;
 			ImageName = "";
 
-			//dispose of the event list and the base
-			try
-			{
-				// Disposes the component's event handler list before base.Dispose runs.
-				this.Events.Dispose();
-			}
-			catch(Exception eventDisposalError)
-			{
-				Console.WriteLine("Error disposing of delegate list: " + eventDisposalError.Message);
-			}
+			//dispose of the base and the event list
 			try
 			{
 				base.Dispose(disposing);
@@ -221,6 +219,15 @@ namespace GarvoVo.DaVinci.GUI
 			catch(Exception imageBoxError)
 			{
 				Console.WriteLine("Error calling base.Dispose: " + imageBoxError.Message);
+			}
+			try
+			{
+				// Disposes the component's event handler list after base.Dispose has raised Disposed.
+				this.Events.Dispose();
+			}
+			catch(Exception eventDisposalError)
+			{
+				Console.WriteLine("Error disposing of delegate list: " + eventDisposalError.Message);
 			}
 		}
 		protected void ClickableThumbnailPictureBox_MouseLeave(object sender, System.EventArgs e)
@@ -253,9 +260,9 @@ namespace GarvoVo.DaVinci.GUI
 		public ClickableThumbnailPictureBox(string[] imagePaths, int primaryImageIndex, int thumbnailSourceImageIndex)
 			: this()
 		{
-			ImagePaths = imagePaths;
 			PrimaryImageIndex = primaryImageIndex;
 			ThumbnailSourceImageIndex = thumbnailSourceImageIndex;
+			ImagePaths = imagePaths;
 			ReloadConfiguration();
 		}
 		#endregion
@@ -276,6 +283,12 @@ namespace GarvoVo.DaVinci.GUI
 		{
 			bool success = true;
 			string errorMessage = "";
+			//dispose of the image this replaces
+			if (Image != null)
+			{
+				Image.Dispose();
+				Image = null;
+			}
 			if (ImagePaths == null || ImagePaths.Length == 0)
 			{
 				errorMessage = "The list of image paths cannot be null or empty.";
@@ -314,6 +327,7 @@ namespace GarvoVo.DaVinci.GUI
 			{
 				_ContextMenu.Dispose();
 			}
+			_MenuToIndexHashtable.Clear();
 			_ContextMenu = new ClickableThumbnailContextMenu();
 
 			for (int currentIndex = 0; currentIndex < ImagePaths.Length; currentIndex++)
@@ -328,8 +342,8 @@ namespace GarvoVo.DaVinci.GUI
 				openMenu.SetClickEventHandler(new EventHandler(this.ContextMenu_OpenFile));
 
 				// Keys are menu item hash codes; two items with equal hash codes would make Add
-				// throw. The table is not cleared when the menu is rebuilt, so entries from
-				// earlier builds stay behind.
+				// throw. The table is cleared when the menu is rebuilt, so it holds this build's
+				// items alone.
 				_MenuToIndexHashtable.Add(openMenu.GetHashCode(), currentIndex);
 				parentMenu.MenuItems.Add(openMenu);
 
@@ -376,15 +390,16 @@ namespace GarvoVo.DaVinci.GUI
 				if (System.IO.File.Exists(ImagePaths[ThumbnailSourceImageIndex]))
 				{
 					//try to load the image, check for bogus content
+					Image currentImage = null;
 					try
 					{
 						//load the image file into a non-scaled in-memory image
-						Image currentImage = Image.FromFile(ImagePaths[ThumbnailSourceImageIndex]);
+						currentImage = Image.FromFile(ImagePaths[ThumbnailSourceImageIndex]);
 						 
 						//make sure that we stretch the image AS FAR AS we can in ONE DIRECTION without
 						//putting it outside of its constraints
 						float newScale = (((float)Height - (2*(float)_ImageMargin))/(float)currentImage.Height);
-						if (currentImage.Width > currentImage.Height)
+						if (((float)Width - (2*(float)_ImageMargin))/(float)currentImage.Width < newScale)
 						{
 							newScale = (((float)Width - (2*(float)_ImageMargin))/(float)currentImage.Width);
 						}
@@ -395,15 +410,22 @@ namespace GarvoVo.DaVinci.GUI
 						
 						//create a new thumbnail image
 						Image = currentImage.GetThumbnailImage(newWidthInPixels,newHeightInPixels,new Image.GetThumbnailImageAbort(ThumbnailCallback),IntPtr.Zero);
+						SizeMode = PictureBoxSizeMode.CenterImage;
 						
-						// Not reached when GetThumbnailImage throws, so the source image then
-						// stays undisposed until collected.
+						// When GetThumbnailImage throws, the finally block disposes the source image.
 						currentImage.Dispose();
 						currentImage = null;
 					}
 					catch(Exception e)
 					{
 						SetErrorImage("Error: " + e.Message);
+					}
+					finally
+					{
+						if (currentImage != null)
+						{
+							currentImage.Dispose();
+						}
 					}
 				}
 				else
@@ -470,11 +492,14 @@ namespace GarvoVo.DaVinci.GUI
 			// The resource name must match the embedded file's namespace-qualified name exactly;
 			// otherwise the stream is null and FromStream throws.
 			Stream imageStream = assembly.GetManifestResourceStream("GarvoVo.DaVinci.GUI.ImageError.PNG");
-            Image = Image.FromStream(imageStream);
-			
+			// An image read from a stream needs the stream while it lives, so a copy is shown.
+			using (Image streamImage = Image.FromStream(imageStream))
+			{
+				Image = new Bitmap(streamImage);
+			}
 			imageStream.Close();
 			// Switches away from CenterImage so the error picture fills the box; a later
-			// successful load does not switch back.
+			// successful load switches back.
 			SizeMode= PictureBoxSizeMode.StretchImage;
 			SetToolTip(errorMessage);
 		}
@@ -532,10 +557,13 @@ namespace GarvoVo.DaVinci.GUI
 		/// <param name="fileIndex"></param>
 		protected void OpenFile(int fileIndex)
 		{
-			// The elapsed time is recorded but not compared against
-			// _MinimumTimeBetweenImageOpeningEvents here, so repeated clicks each start the file.
+			// An event within _MinimumTimeBetweenImageOpeningEvents of the last one starts nothing.
 			System.TimeSpan timeDifference = DateTime.Now - _LastImageOpenEventTime;
 			_LastImageOpenEventTime = DateTime.Now;
+			if (timeDifference.TotalMilliseconds < _MinimumTimeBetweenImageOpeningEvents)
+			{
+				return;
+			}
 			// fileIndex is not range-checked; callers pass PrimaryImageIndex or a value from the
 			// menu table.
 			if (File.Exists(_ImagePaths[fileIndex]))

@@ -135,10 +135,12 @@ namespace TMSB.Tests
 			using (Bitmap bitmap = new Bitmap(40, 20))
 				bitmap.Save(png, ImageFormat.Png);
 
-			using (ClickableThumbnailPictureBox box = new ClickableThumbnailPictureBox(new[] { png }, 0, 0))
+			// The indexes name the paths in the given order, which is not the sorted one.
+			using (ClickableThumbnailPictureBox box = new ClickableThumbnailPictureBox(new[] { png, png.Replace("band", "a") }, 0, 0))
 			{
-				// The default 100x50 box less a 2 pixel margin fits the wide image to 96 pixels across.
-				Assert.Equal(new Size(96, 48), box.Image.Size);
+				Assert.Equal(png, box.ImagePaths[box.PrimaryImageIndex]);
+				// The default 100x50 box less a 2 pixel margin fits the wide image to 46 pixels high.
+				Assert.Equal(new Size(92, 46), box.Image.Size);
 				Assert.Equal(PictureBoxSizeMode.CenterImage, box.SizeMode);
 			}
 
