@@ -609,8 +609,8 @@ namespace GarvoVo.DaVinci
 		{
 			// The whole write, including retries, runs under GlobalLock.LockObject, so messages
 			// from all engine threads come out one at a time and never interleave. A failing file
-			// or stream blocks every other thread's output for the full retry period. With five
-			// retries at 5000 ms that is about 25 seconds per message.
+			// or stream blocks every other thread's output for the full retry period. With four
+			// retries at 5000 ms that is about 20 seconds per message.
 			lock(GlobalLock.LockObject)
 			{
 				disableFileLogging = false;
@@ -668,9 +668,9 @@ namespace GarvoVo.DaVinci
 					currentRetryCount = 0;
 
 					// A message gets one first try plus _MaxOutputErrorRetries retries, five
-					// attempts in all, each failure followed by a 5 second sleep. When the retries
-					// run out, fileIOErrorCount is incremented but the loop keeps going. It only
-					// breaks once that count goes past _MaxOutputErrorCount.
+					// attempts in all, each failure but the last followed by a 5 second sleep. When
+					// the retries run out, fileIOErrorCount is incremented and the message is
+					// dropped.
 					while(!written)
 					{
 						try
@@ -706,10 +706,8 @@ namespace GarvoVo.DaVinci
 						{
 							currentRetryCount++;
 
-							// The failure count is bumped on every failed attempt after the fourth
-							// retry, not once per message. A single message that keeps failing can
-							// therefore push fileIOErrorCount past 16 on its own and disable file
-							// output.
+							// The failure count is bumped once per message whose retries run out;
+							// file output is disabled once more than 16 messages have been lost.
 							if(currentRetryCount > _MaxOutputErrorRetries)
 							{
 								fileIOErrorCount++;
@@ -725,8 +723,8 @@ namespace GarvoVo.DaVinci
 										+ logFilePath + "'. Retried " 
 										+ fileIOErrorCount.ToString() + " messages " 
 										+ _MaxOutputErrorRetries.ToString() + " times. Log file output has been disabled.");
-									break;
 								}
+								break;
 							}
 
 							// let someone else run their code
@@ -769,8 +767,8 @@ namespace GarvoVo.DaVinci
 						{
 							currentRetryCount++;
 
-							// The same rule applies as for the file: the count grows on each
-							// failed attempt past the retry limit. Writing stops when
+							// The same rule applies as for the file: the count grows once per
+							// message whose retries run out. Writing stops when
 							// streamIOErrorCount goes past _MaxOutputErrorCount.
 							if(currentRetryCount > _MaxOutputErrorRetries)
 							{
@@ -784,8 +782,8 @@ namespace GarvoVo.DaVinci
 										+ "Retried " 
 										+ streamIOErrorCount.ToString() + " messages " 
 										+ _MaxOutputErrorRetries.ToString() + " times. Stream output has been disabled.");
-									break;
 								}
+								break;
 							}
 
 							// let someone else run their code
