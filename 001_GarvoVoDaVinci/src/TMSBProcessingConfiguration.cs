@@ -165,9 +165,8 @@ namespace GarvoVo.DaVinci
             get { return _GenerateStatisticalImageThreeChannelPermutationsUnrestricted; }
             set 
             { 
-                // The stored value is always false whatever is assigned, so the branch below never
-                // runs and the getter always returns false.
-                _GenerateStatisticalImageThreeChannelPermutationsUnrestricted = false;
+                // Unrestricted permutations also turn on the statistical permutations themselves.
+                _GenerateStatisticalImageThreeChannelPermutationsUnrestricted = value;
                 if (_GenerateStatisticalImageThreeChannelPermutationsUnrestricted == true)
                 {
                     GenerateStatisticalImageThreeChannelPermutations = true;

@@ -412,6 +412,8 @@ namespace GarvoVo.DaVinci
 							case ConfigProcessingState.CustomThreeChannelImage:
 								if ( currentElementID== "CustomThreeChannelImage" )
 								{
+									customThreeChannel.InputTransformations = customThreeInputTransformations;
+									customThreeChannel.OutputTransformations = customThreeOutputTransformations;
 									_ProcessingConfig.AddCustomThreeChannelImageConfig( customThreeChannel );
 									state = ConfigProcessingState.CustomThreeChannelImagesMain;
 								}

@@ -97,7 +97,8 @@ namespace TMSB.Tests
 		public void ProcessingReaderFillsEachSectionAndRejectsAnInvalidCustomChannel()
 		{
 			TMSBProcessingConfiguration processing = new TMSBProcessingConfigurationFile(TestFiles.Config(_Directory, "Processing",
-				"<GenerateDCSImages>false</GenerateDCSImages><ScriptVariables><ScriptVariable><Name>Gain</Name><Value>2</Value></ScriptVariable></ScriptVariables>"
+				"<GenerateDCSImages>false</GenerateDCSImages><GenerateStatisticalImageThreeChannelPermutationsUnrestricted>true</GenerateStatisticalImageThreeChannelPermutationsUnrestricted>"
+				+ "<CustomThreeChannelImages><CustomThreeChannelImage><OutputTransformation>Clip</OutputTransformation></CustomThreeChannelImage></CustomThreeChannelImages><ScriptVariables><ScriptVariable><Name>Gain</Name><Value>2</Value></ScriptVariable></ScriptVariables>"
 				+ "<CombinedBandChannels><CombinedChannel><BandCombineMethod>median</BandCombineMethod><OutputTransformation>Clip</OutputTransformation></CombinedChannel></CombinedBandChannels>"
 				+ "<CustomGreyscaleChannels><CustomGreyscaleChannel><ChannelName>Sum</ChannelName><Type>CustomScriptCode</Type><CustomScriptCode>= %BandByName:A% * %Gain%</CustomScriptCode></CustomGreyscaleChannel></CustomGreyscaleChannels>"
 				+ "<TintMapping><TintedChannel><ReferenceType>BandByName</ReferenceType><ChannelReference>A</ChannelReference><TintName>Sea</TintName></TintedChannel></TintMapping>"), Profiles()).ProcessingConfig;
@@ -107,6 +108,9 @@ namespace TMSB.Tests
 			Assert.Equal(BandCombineMethod.Median, processing.ChannelCombinationMethods[0].BandCombineMode);
 			Assert.Equal(CustomGreyscaleChannelType.CustomScriptCode, processing.CustomGreyscaleChannelConfigurations[0].ChannelType);
 			Assert.Equal("Sea", processing.TintMappings[0].TintName);
+			Assert.True(processing.GenerateStatisticalImageThreeChannelPermutationsUnrestricted);
+			Assert.True(processing.GenerateStatisticalImageThreeChannelPermutations);
+			Assert.Equal("clip(x, lower = 0.25)", processing.CustomThreeChannelImageConfigurations[0].OutputTransformations.WrapScriptObjectInTransformationCode("x"));
 			Assert.Throws<ArgumentException>(() => new TMSBProcessingConfigurationFile(TestFiles.Config(_Directory, "Processing",
 				"<CustomGreyscaleChannels><CustomGreyscaleChannel><ChannelName>Empty</ChannelName><Type>BandCategory</Type></CustomGreyscaleChannel></CustomGreyscaleChannels>")));
 		}
