@@ -102,10 +102,11 @@ namespace GarvoVo.DaVinci
             // Quanta are collected in order of appearance, so the returned array keeps script
             // order.
             ArrayList returnList = new ArrayList();
+            FileStream myFile = null;
             
             try
             {
-                FileStream myFile = new FileStream(
+                myFile = new FileStream(
                     this.ScriptPath, FileMode.Open, FileAccess.Read);
                 StreamReader sReader = new StreamReader(myFile);
 
@@ -359,8 +360,8 @@ namespace GarvoVo.DaVinci
                     quantumBuilder.AppendLine(line);
                 }
 
-                // Reached only when reading succeeds; an exception leaves both streams open until
-                // they are collected.
+                // Reached only when reading succeeds; on an exception the catch below closes the
+                // file.
                 sReader.Close();
                 myFile.Close();
 
@@ -394,6 +395,10 @@ namespace GarvoVo.DaVinci
             }
             catch (Exception ex)
             {
+                if (myFile != null)
+                {
+                    myFile.Close();
+                }
                 // Every failure, including the two checks above, becomes an IOException holding
                 // only the message; the inner exception and stack are lost.
                 throw new IOException(
