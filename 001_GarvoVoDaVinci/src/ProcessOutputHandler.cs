@@ -67,10 +67,9 @@ namespace GarvoVo.DaVinci
 		}
 		public void StartStandardErrorRead()
 		{
+			StringBuilder outputBuilder = new StringBuilder();
 			try
 			{
-				StringBuilder outputBuilder = new StringBuilder();
-
 				while (!_Process.HasExited || !_Process.StandardError.EndOfStream)
 				{
 					if (!_Process.StandardError.EndOfStream)
@@ -83,11 +82,12 @@ namespace GarvoVo.DaVinci
 					}
 				}
 
-				// As with standard output, an exception leaves this value unchanged.
 				_StandardError = outputBuilder.ToString();
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				// A failed read is reported as one more error line after the text read so far.
+				_StandardError = outputBuilder.AppendLine("Unable to read the script's standard error: " + ex.Message).ToString();
 			}
 		}
 	}
