@@ -164,7 +164,7 @@ namespace GarvoVo.DaVinci
 			get { return _LumaFilePath; }
 			set
 			{
-				_LumaFilePath = value;
+				_LumaFilePath = value ?? "";
 				if (value != null)
 				{
 					// Only the file name without directory or extension feeds the image name, so
@@ -174,9 +174,8 @@ namespace GarvoVo.DaVinci
 				else
 				{
 					// A null path is recorded as the literal name "Null" rather than left empty,
-					// so the generated name still has a luma component. The field itself stays
-					// null, so the "!= \"\"" test in GetCreationScriptCode treats it as a path
-					// that is set.
+					// so the generated name still has a luma component. The field itself becomes
+					// empty, so GetCreationScriptCode treats the path as not set.
 					_LumaName = "Null";
 				}
 				GenerateName();
@@ -191,7 +190,7 @@ namespace GarvoVo.DaVinci
 			get { return _ColourFilePath; }
 			set
 			{
-				_ColourFilePath = value;
+				_ColourFilePath = value ?? "";
 				if (value != null)
 				{
 					_ColourName = Path.GetFileNameWithoutExtension(_ColourFilePath);
@@ -212,8 +211,6 @@ namespace GarvoVo.DaVinci
 			get { return _LumaChannel; }
 			set
 			{
-				// This setter does not call GenerateName, so the image name keeps its previous
-				// luma component until another setter regenerates it.
 				_LumaChannel = value;
 				if (value != null)
 				{
@@ -238,6 +235,7 @@ namespace GarvoVo.DaVinci
 				{
 					_LumaName = "Null";
 				}
+				GenerateName();
 			}
 		}
 		/// <summary>
@@ -1011,9 +1009,7 @@ namespace GarvoVo.DaVinci
 			
 			// Deallocate the object
 			sb.Append(GetDeallocationScriptCode(tempColourblendObjectName));
-			// The luma object is freed even when the caller allocated it, while the colour object
-			// is left for the caller to free.
-			sb.Append(GetDeallocationScriptCode(lumaObjectName));
+			// The luma and colour objects are left for the caller to free.
 			
 			return sb.ToString();
 		}

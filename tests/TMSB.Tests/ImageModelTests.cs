@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using GarvoVo.DaVinci;
 using Xunit;
 
@@ -61,6 +62,23 @@ namespace TMSB.Tests
 			Assert.Contains("write(t, \"" + output + ".png\", type = png, force = 1)", code);
 			Assert.Contains("write(t, \"" + output + ".tif\", type = tiff, force = 1)", code);
 			Assert.Equal(2, channel.FileCountWillBeWritten);
+		}
+
+		[Fact]
+		public void LumaColourImageBlendsItsLumaChannelWithTheColourFile()
+		{
+			ImageCube cube = Cube("", "");
+			ThreeChannelImage colour = cube.ThreeChannelImages.Single();
+			LumaColourImage image = new LumaColourImage(cube, "A", colour.ImageName);
+			image.ColourFilePath = colour.GetFilePathWithPrimaryExtension();
+			image.LumaFilePath = null;
+			image.LumaChannel = cube.GetGreyscaleChannel("B");
+
+			string code = image.GetCreationScriptCode("t", false);
+
+			Assert.Equal("FC-LC-B_Luminance-(FC-3C-A-B-C)_Colour", image.ImageName);
+			Assert.Contains("tmp_luma_047 = read(\"" + cube.GetGreyscaleChannel("B").GetFilePathWithPrimaryExtension() + "\")", code);
+			Assert.Single(Regex.Matches(code, @"delete\(tmp_luma_047\)").Cast<Match>());
 		}
 
 		[Fact]
