@@ -262,7 +262,7 @@ namespace GarvoVo.DaVinci
 			string planeIndex = "";
 			if (plane != "")
 			{
-				Match planeNumber = Regex.Match(plane, @"\[0,0,([0-9])\]");
+				Match planeNumber = Regex.Match(plane, @"\[0,0,([0-9]+)\]");
 				planeIndex = "[,," + (int.Parse(planeNumber.Groups[1].Value) + 1).ToString() + "]";
 			}
 			return "read(\"" + filePath + "\")" + planeIndex;

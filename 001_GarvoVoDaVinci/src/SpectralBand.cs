@@ -13,10 +13,9 @@ namespace GarvoVo.DaVinci
 	public class SpectralBand : IComparable
 	{
 		/// <summary>
-		/// The regex is unanchored and allows a single digit. "[0,0,5]" matches, but so does any
-		/// longer string containing it, while "[0,0,12]" is rejected.
+		/// The whole string must be a plane such as "[0,0,5]" or "[0,0,12]".
 		/// </summary>
-		protected const string _PlaneValidationRegex = @"\[0,0,[0-9]\]";
+		protected const string _PlaneValidationRegex = @"^\[0,0,[0-9]+\]$";
 
 		protected int _BandNumber;
 		protected string _BandName;
@@ -95,16 +94,15 @@ namespace GarvoVo.DaVinci
 		{
 			if (copyBandData)
 			{
-				// Shares the template's array instead of copying it, so later changes to image
-				// data in either band show in both.
-				_BandData = templateBand.BandData;
+				// The array is copied, so setting image data on either band leaves the other's alone.
+				_BandData = (SpectralBandData[])templateBand.BandData.Clone();
 			}
 			_BandCategories = templateBand.BandCategories;
 			_SpecialBandNames = templateBand.SpecialBandNames;
 			_UseAsLumaChannel = templateBand.UseAsLumaChannel;
 			_UseAsThreeChannelChannel = templateBand.UseAsThreeChannelChannel;
-			// The transformations and the mutually exclusive list are shared references too, not
-			// copies, even when copyBandData is false.
+			// The transformations and the mutually exclusive list are shared references, not
+			// copies, whatever copyBandData says.
 			InputTransformations = templateBand.InputTransformations;
 			_MutuallyExclusiveBandNames = templateBand.MutuallyExclusiveBandNames;
 		}

@@ -51,13 +51,15 @@ namespace TMSB.Tests
 			SpectralBand[] bands = cube.GetSortedBands();
 			GreyscaleChannel channel = new GreyscaleChannel(cube, new[] { bands[0], bands[2] }, BandCombineMethod.Difference);
 			channel.OutputFormats = cube.OutputConfig.OutputFormats;
+			bands[2].SetPrimaryImageData(bands[2].GetPrimaryImageData().FileName, "[0,0,12]");
 
 			string code = channel.GetCreationScriptCode("t", false);
 
 			string output = Path.Combine(cube.BaseOutputDirectory, "A+C-Difference");
 			Assert.Contains("# Create the 'A+C-Difference' greyscale channel", code);
 			Assert.Contains("read(\"" + bands[0].GetPrimaryImageData().FileName + "\")", code);
-			Assert.Contains("read(\"" + bands[2].GetPrimaryImageData().FileName + "\")", code);
+			Assert.Contains("read(\"" + bands[2].GetPrimaryImageData().FileName + "\")[,,13]", code);
+			Assert.Throws<ArgumentException>(() => bands[2].SetPrimaryImageData(bands[2].GetPrimaryImageData().FileName, "[0,0,1]2"));
 			Assert.Contains("t = (t_cube[,,1] - t_cube[,,2])", code);
 			Assert.Contains("write(t, \"" + output + ".png\", type = png, force = 1)", code);
 			Assert.Contains("write(t, \"" + output + ".tif\", type = tiff, force = 1)", code);
