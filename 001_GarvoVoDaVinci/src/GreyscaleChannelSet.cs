@@ -276,10 +276,9 @@ namespace GarvoVo.DaVinci
         public static bool BandCombineMethodEnabled(BandCombineMethod methods,
             BandCombineMethod method)
         {
-            // True only when every bit of method is also set in methods. A combined method
-            // therefore needs all of its bits present, and BandCombineMethod.None (no bits) always
-            // returns true.
-            if ((method & methods) == method)
+            // True when any bit of method is also set in methods, so a method holding every flag
+            // matches any enabled method, and BandCombineMethod.None (no bits) never matches.
+            if ((method & methods) != BandCombineMethod.None)
             {
                 return true;
             }
@@ -519,6 +518,7 @@ namespace GarvoVo.DaVinci
             else
             {
                 /* NO CHANNELS, OR TWO OR MORE CHANNELS */
+                bool baseCubeCreated = false;
                 bool momentCubeCreated = false;
                 BandCombineMethod NeededBandCombiningMethods = BandCombineMethod.None;
                 for (int cCounter = 0; cCounter < Channels.Length; cCounter++)
@@ -567,10 +567,12 @@ namespace GarvoVo.DaVinci
                         else
                         {
                             // The shared base cube and the moment cube are emitted once, through
-                            // the first channel. Every later channel reuses them by name.
-                            if (cCounter == 0)
+                            // the first channel that uses them. Every later channel reuses them
+                            // by name.
+                            if (!baseCubeCreated)
                             {
                                 sb.Append(Channels[cCounter].GetBandCubeScriptCode(baseCubeName));
+                                baseCubeCreated = true;
                                 // The check uses the set-wide methods, while the moment cube
                                 // itself is built only for NeededBandCombiningMethods.
                                 if (GreyscaleChannel.RequiresMomentCubeCreation(BandCombineMethods))

@@ -67,6 +67,24 @@ namespace TMSB.Tests
 		}
 
 		[Fact]
+		public void SetBuildsItsSharedCubesWhenItsFirstChannelIsCustomCode()
+		{
+			ImageCube cube = Cube("", "");
+			SpectralBand[] bands = cube.GetSortedBands();
+			GreyscaleChannel custom = new GreyscaleChannel(cube, bands, BandCombineMethod.Custom);
+			custom.CustomBandCombinationScriptCode = "= %BandByName:A% * 2";
+			custom.UserDefinedName = "Twice A";
+			GreyscaleChannelSet set = new GreyscaleChannelSet(cube);
+			set.AddChannel(custom);
+			set.AddChannel(new GreyscaleChannel(cube, bands, BandCombineMethod.StandardDeviation));
+
+			string code = set.GetSetCreationScriptCode(false);
+
+			Assert.Contains("set_base_cube = band_A", code);
+			Assert.Contains("set_moment_cube = moment(set_base_cube", code);
+		}
+
+		[Fact]
 		public void LumaColourImageBlendsItsLumaChannelWithTheColourFile()
 		{
 			ImageCube cube = Cube("", "");
