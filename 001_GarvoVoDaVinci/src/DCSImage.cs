@@ -30,9 +30,12 @@ namespace GarvoVo.DaVinci
             get { return _DCSConfiguration; }
             set 
             { 
-                // A null value makes the subscription on the next line throw. Assigning the same
-                // object twice subscribes it twice, and the name is then regenerated twice per
-                // change.
+                // A null value makes the subscription below throw. The previous set's
+                // subscription is removed first, so only the set in use renames this image.
+                if (_DCSConfiguration != null)
+                {
+                    _DCSConfiguration.NameRelatedValueChanged -= DCSNameEventHander;
+                }
                 _DCSConfiguration = value;
                 _DCSConfiguration.NameRelatedValueChanged += DCSNameEventHander;
             }
