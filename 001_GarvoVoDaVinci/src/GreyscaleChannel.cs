@@ -566,7 +566,7 @@ namespace GarvoVo.DaVinci
 			{
 				sb.Append(scriptTargetObjectName + " = " + transformed + Environment.NewLine);
 			}
-			sb.Append(GetImageFileWriteCode(scriptTargetObjectName, regenerateExistingFiles));
+			sb.Append(GetImageFileWriteCode(scriptTargetObjectName, _OutputFormats, GetFilePathWithoutExtension(), regenerateExistingFiles));
 			sb.Append(GetDeallocationScriptCode(scriptTargetObjectName));
 			return sb.ToString();
 		}

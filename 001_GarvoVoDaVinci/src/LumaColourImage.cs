@@ -1004,8 +1004,7 @@ namespace GarvoVo.DaVinci
 			sb.Append(Environment.NewLine);
 			
 			// Write the image out
-			sb.Append(GetImageFileWriteCode(tempColourblendObjectName,
-				OutputFormats, filePath, regenerateExistingFiles));
+			sb.Append(GetImageFileWriteCode(tempColourblendObjectName, regenerateExistingFiles));
 			
 			// Deallocate the object
 			sb.Append(GetDeallocationScriptCode(tempColourblendObjectName));

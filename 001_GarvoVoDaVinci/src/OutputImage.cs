@@ -212,9 +212,28 @@ namespace GarvoVo.DaVinci
 			return GetFilePathWithoutExtension() + GetFileExtension(_OutputFormats[0]);
 		}
 
+		/// <summary>
+		/// Applies this image's output transformations to the object, then writes it in each of
+		/// its output formats.
+		/// </summary>
 		public string GetImageFileWriteCode(string scriptObjectName, bool regenerateExistingFiles)
 		{
-			return GetImageFileWriteCode(scriptObjectName, _OutputFormats, GetFilePathWithoutExtension(), regenerateExistingFiles);
+			return GetTransformationScriptCode(scriptObjectName, _OutputTransformations)
+				+ GetImageFileWriteCode(scriptObjectName, _OutputFormats, GetFilePathWithoutExtension(), regenerateExistingFiles);
+		}
+
+		/// <summary>
+		/// Assigns the object its own value wrapped in the transformations, or nothing when there
+		/// are none.
+		/// </summary>
+		public static string GetTransformationScriptCode(string scriptObjectName, TransformationProfileCollection transformations)
+		{
+			string transformed = transformations.WrapScriptObjectInTransformationCode(scriptObjectName);
+			if (transformed == scriptObjectName)
+			{
+				return "";
+			}
+			return scriptObjectName + " = " + transformed + Environment.NewLine;
 		}
 
 		/// <summary>

@@ -126,7 +126,9 @@ namespace GarvoVo.DaVinci
 			{
 				throw(new ArgumentException("No " + channelName + " channel has been defined for the three-channel image '" + this._ImageName + "'."));
 			}
-			return (this._Channels[channelNumber].GetChannelFileReadScriptCode("", tempName));
+			// The image's input transformations apply to each channel as it is read.
+			return (this._Channels[channelNumber].GetChannelFileReadScriptCode("", tempName)
+				+ OutputImage.GetTransformationScriptCode(tempName, this._InputTransformations));
 		}
 
 		/// <summary>

@@ -35,13 +35,15 @@ namespace TMSB.Tests
 		{
 			ImageCube cube = Cube("<CombinedBandChannels><CombinedChannel><BandCombineMethod>Average</BandCombineMethod></CombinedChannel></CombinedBandChannels>"
 				+ "<CustomGreyscaleChannels><CustomGreyscaleChannel><ChannelName>Twice A</ChannelName><Type>CustomScriptCode</Type><CustomScriptCode>= %BandByName:A% * 2</CustomScriptCode></CustomGreyscaleChannel></CustomGreyscaleChannels>"
-				+ "<TintMapping><TintedChannel><ReferenceType>BandByName</ReferenceType><ChannelReference>B</ChannelReference><TintName>Sepia</TintName></TintedChannel></TintMapping>",
+				+ "<TintMapping><TintedChannel><ReferenceType>BandByName</ReferenceType><ChannelReference>B</ChannelReference><TintName>Sepia</TintName></TintedChannel></TintMapping>"
+				+ "<ColourImageOutputTransformations><OutputTransformation>Normalize</OutputTransformation></ColourImageOutputTransformations>",
 				"<RenameRGBFiles>false</RenameRGBFiles>");
 
 			Assert.Equal(new[] { "A", "A+B+C-Average", "A+B-Average", "A+C-Average", "B", "B+C-Average", "C", "Twice A" },
 				cube.GetSortedGreyscaleChannels().Select(c => c.ImageName).ToArray().OrderBy());
 			Assert.Equal("FC-3C-A-B-C", cube.ThreeChannelImages.Single().ImageName);
 			Assert.Equal("FC-Tn-B-Sepia", cube.TintedChannels.Single().ImageName);
+			Assert.Contains("t = normalize(t)" + Environment.NewLine + "write(t, ", cube.ThreeChannelImages.Single().GetCreationScriptCode("t", false));
 		}
 
 		[Fact]
