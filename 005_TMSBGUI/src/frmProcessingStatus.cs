@@ -1035,6 +1035,13 @@ namespace TMSBGUI
                 if (result == DialogResult.Yes)
                 {
                     Stop();
+                    // Stop asks once more. A No there leaves processing running, so the window
+                    // stays open.
+                    if (_CurrentState == ProcessingFormState.Running)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
                     // The UI thread sleeps for _SleepLengthWaitForForceStop (5000 ms) to give
                     // force-stopped processes time to exit before the scan below, so fewer
                     // leftovers get reported.

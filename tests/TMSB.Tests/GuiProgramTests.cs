@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -81,18 +82,23 @@ namespace TMSB.Tests
 		}
 
 		/// <summary>
-		/// Answers the next message box; it runs its own message loop, in which this timer ticks.
+		/// Answers the next message boxes in turn; each runs its own message loop, in which this
+		/// timer ticks.
 		/// </summary>
-		static void AnswerMessageBox(DialogResult answer)
+		static void AnswerMessageBox(params DialogResult[] answers)
 		{
+			Queue<DialogResult> left = new Queue<DialogResult>(answers);
+			Form answered = null;
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
 			timer.Tick += delegate
 			{
-				Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+				Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f != answered);
 				if (box != null)
 				{
-					timer.Dispose();
-					box.DialogResult = answer;
+					answered = box;
+					box.DialogResult = left.Dequeue();
+					if (left.Count == 0)
+						timer.Dispose();
 				}
 			};
 			timer.Start();
@@ -124,7 +130,7 @@ namespace TMSB.Tests
 		}
 
 		[Fact]
-		public void PauseResumeAndStopChangeTheEngineState()
+		public void PauseResumeAndStopChangeTheEngineStateAndADeclinedStopKeepsTheWindow()
 		{
 			string root = TestFiles.NewDirectory();
 			using (frmMain main = new frmMain())
@@ -134,6 +140,11 @@ namespace TMSB.Tests
 				TMSBEngine engine = Engine(status);
 
 				Find<Button>(status, "btnPause").PerformClick();
+				Assert.Equal(TMSBEngineState.Paused, engine.CurrentState);
+				// Closing the window, then declining the stop it asks for, keeps both.
+				AnswerMessageBox(DialogResult.Yes, DialogResult.No);
+				status.Close();
+				Assert.False(status.IsDisposed);
 				Assert.Equal(TMSBEngineState.Paused, engine.CurrentState);
 				Find<Button>(status, "btnResume").PerformClick();
 				Assert.Equal(TMSBEngineState.Running, engine.CurrentState);
