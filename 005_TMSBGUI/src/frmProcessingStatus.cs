@@ -1659,10 +1659,11 @@ namespace TMSBGUI
                     // per-engine max exceeds the overall max. In that case the overall values are
                     // folded in first, so each of the three ends up as the larger of the engine
                     // figure and the overall figure. For example, with 4 threads and 3 elements
-                    // left, the first rule applies.
+                    // left, the first rule applies. With no engine running, the overall string
+                    // stays.
                     if (_GUIEngineMonitor.MetaTracker.GetRemainingElementCount() <= _GUIEngineMonitor.Controller.EngineControllerConfiguration.EngineThreadCount)
                     {
-                        if (aveMaxTime < value.EstimatedTimeRemainingMax)
+                        if (aveMaxTime > TimeSpan.MinValue && aveMaxTime < value.EstimatedTimeRemainingMax)
                         {
                             shouldPassValue = true;
                         }
