@@ -278,29 +278,24 @@ namespace TMSBGUI
           try
           {
             TMSBConfigurationFile configFile = new TMSBConfigurationFile();
-            Stream configFileStream = configFile.GetConfigurationStream(
-              Path.GetFileName(this.CurrentConfigFile.FilePath));
-
-            StreamReader fileReader = 
+            // Each is closed even when the copy fails, the writer first so its buffered text is
+            // flushed before the file stream closes.
+            using (Stream configFileStream = configFile.GetConfigurationStream(
+              Path.GetFileName(this.CurrentConfigFile.FilePath)))
+            using (StreamReader fileReader = 
               new StreamReader(
-              configFileStream, Encoding.Unicode);
+              configFileStream, Encoding.Unicode))
             // FileMode.Create empties an existing file. The dialog has already asked before
             // overwriting.
-            FileStream outFileStream = 
+            using (FileStream outFileStream = 
               new FileStream(
-              dlgSave.FileName, FileMode.Create, FileAccess.Write);
-            StreamWriter fileWriter = 
-              new StreamWriter(outFileStream, Encoding.Unicode);
-
-            // Both sides use UTF-16, so the text is copied without changing its encoding.
-            fileWriter.Write(fileReader.ReadToEnd());
-
-            // The writer is closed first so its buffered text is flushed before the file stream
-            // closes.
-            fileWriter.Close();
-            outFileStream.Close();
-            fileReader.Close();
-            configFileStream.Close();
+              dlgSave.FileName, FileMode.Create, FileAccess.Write))
+            using (StreamWriter fileWriter = 
+              new StreamWriter(outFileStream, Encoding.Unicode))
+            {
+              // Both sides use UTF-16, so the text is copied without changing its encoding.
+              fileWriter.Write(fileReader.ReadToEnd());
+            }
           }
           catch (Exception ex)
           {
