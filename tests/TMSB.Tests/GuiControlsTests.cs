@@ -10,6 +10,8 @@ using Xunit;
 
 namespace TMSB.Tests
 {
+	// Windows Forms and libgdiplus draw from one thread at a time, so the window tests never run side by side.
+	[Collection("Windows")]
 	public class GuiControlsTests
 	{
 		static string[] NewDirectories(string root, params string[] names)

@@ -12,6 +12,7 @@ using Xunit;
 
 namespace TMSB.Tests
 {
+	[Collection("Windows")]
 	public class GuiProgramTests
 	{
 		static readonly string[] Bands = { "Infrared.tif", "Red.tif", "Green.tif", "Blue.tif" };
