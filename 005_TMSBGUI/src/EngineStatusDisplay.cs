@@ -73,24 +73,7 @@ namespace TMSBGUI
             set { _DisplayPerformanceData = value; lblPerformance.Visible = value; }
         }
 
-        /// <summary>
-        /// The status window sets this from engine threads too, so a call from another thread is
-        /// handed to the display's own thread.
-        /// </summary>
-        public string CurrentStatus
-        {
-            get { return _CurrentStatus; }
-            set
-            {
-                if (this.InvokeRequired)
-                {
-                    this.BeginInvoke(new MethodInvoker(delegate { CurrentStatus = value; }));
-                    return;
-                }
-                _CurrentStatus = value;
-                UpdateLabels();
-            }
-        }
+        public string CurrentStatus { get { return _CurrentStatus; } set { _CurrentStatus = value; UpdateLabels(); } }
 
         #endregion
 

@@ -2057,6 +2057,18 @@ namespace TMSBGUI
 
         public void OnWaitingForProcessingThread(Object sender, EngineManagementEventArgs e)
         {
+            if (this.InvokeRequired)
+            {
+                try
+                {
+                    this.Invoke(new TMSBGUIEngineMonitor.WaitingForProcessingThreadHandler(OnWaitingForProcessingThread), new object[] { sender, e });
+                }
+                catch (System.Exception ex)
+                {
+                    // as with the other engine events, a status the closing form can't show is dropped
+                }
+                return;
+            }
             // The status text changes only when the display shows no active processes, so a busy
             // engine's status isn't overwritten.
             if (_StatusDisplays[e.EngineNumber].ProcessCount == 0)

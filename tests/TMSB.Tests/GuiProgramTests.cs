@@ -159,6 +159,27 @@ namespace TMSB.Tests
 		}
 
 		[Fact]
+		public void WaitingForAThreadIsShownOnTheWindowsThreadBeforeTheWindowIsShown()
+		{
+			TMSBEngineControllerConfiguration config = TestFiles.SmallConfiguration(TestFiles.NewDirectory(), "");
+			TMSBEngineController controller = new TMSBEngineController(config);
+			using (frmMain main = new frmMain())
+			using (frmProcessingStatus status = new frmProcessingStatus(main, new TMSBGUIEngineMonitor(controller, config.OutputLevel),
+				new TMSBCommandLineEngineMonitor(controller, config.OutputLevel)))
+			{
+				// The engines start in the constructor, so an engine thread can report before Show.
+				Label label = Find<Label>(status.StatusDisplays.Single(), "lblStatus");
+				List<int> threads = new List<int>();
+				label.TextChanged += delegate { threads.Add(Thread.CurrentThread.ManagedThreadId); };
+				Thread engine = new Thread(() => status.OnWaitingForProcessingThread(controller, new EngineManagementEventArgs(0, -1, "Waiting")));
+				engine.Start();
+				WaitFor(() => !engine.IsAlive && label.Text.StartsWith("Waiting For An Available Processing Thread"));
+
+				Assert.Equal(new[] { Thread.CurrentThread.ManagedThreadId }, threads.Distinct());
+			}
+		}
+
+		[Fact]
 		public void AScriptErrorOpensTheErrorSummary()
 		{
 			string dir = NewScan(TestFiles.NewDirectory(), "a");
