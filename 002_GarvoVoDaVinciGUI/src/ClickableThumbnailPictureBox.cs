@@ -411,10 +411,6 @@ namespace GarvoVo.DaVinci.GUI
 						//create a new thumbnail image
 						Image = currentImage.GetThumbnailImage(newWidthInPixels,newHeightInPixels,new Image.GetThumbnailImageAbort(ThumbnailCallback),IntPtr.Zero);
 						SizeMode = PictureBoxSizeMode.CenterImage;
-						
-						// When GetThumbnailImage throws, the finally block disposes the source image.
-						currentImage.Dispose();
-						currentImage = null;
 					}
 					catch(Exception e)
 					{
@@ -422,6 +418,7 @@ namespace GarvoVo.DaVinci.GUI
 					}
 					finally
 					{
+						// the source image is disposed whether or not the thumbnail was made
 						if (currentImage != null)
 						{
 							currentImage.Dispose();
